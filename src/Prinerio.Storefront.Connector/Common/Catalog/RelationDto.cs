@@ -1,0 +1,9 @@
+namespace Prinerio.Storefront.Connector.Common.Catalog
+{
+    public class RelationDto : IRelationDto
+    {
+        public string RelationName { get; set; }
+
+        public string RelatedProductRecordId { get; set; }
+    }
+}

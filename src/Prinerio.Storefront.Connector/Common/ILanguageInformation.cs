@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Prinerio.Storefront.Connector.Common
+{
+    public interface ILanguageInformation
+    {
+        IReadOnlyCollection<string> Languages { get; }
+    }
+}
