@@ -21,8 +21,8 @@ namespace Prinerio.Storefront.Connector.AX7CU1
                 throw new ArgumentNullException("configuration");
             }
 
-            var commerceRuntimeConfiguration = configuration.GetSection(CommerceRuntimeSectionName) as CommerceRuntimeSection;
-            if (commerceRuntimeConfiguration == null)
+            var commerceRuntimeSection = configuration.GetSection(CommerceRuntimeSectionName) as CommerceRuntimeSection;
+            if (commerceRuntimeSection == null)
             {
                 throw new ArgumentException("Missing commerce runtime configuration section", "configuration");
             }
@@ -41,7 +41,7 @@ namespace Prinerio.Storefront.Connector.AX7CU1
                     connectionStringSettings => connectionStringSettings.Name,
                     connectionStringSettings => connectionStringSettings.ConnectionString);
 
-            _commerceRuntimeConfiguration = new CommerceRuntimeConfiguration(commerceRuntimeConfiguration, storageLookupDatabase.ConnectionString, allConnectionStrings);
+            _commerceRuntimeConfiguration = new CommerceRuntimeConfiguration(commerceRuntimeSection, storageLookupDatabase.ConnectionString, allConnectionStrings);
         }
 
         public CommerceRuntime GetRuntime(long channelId)

@@ -41,7 +41,7 @@ namespace Prinerio.Storefront.Connector.AX7CU1
 
         public void StorePublishedIds(string catalogId, string language, IEnumerable<string> products)
         {
-            var products2 = products.Select(product => new ListingIdentity()
+            var listingIdentities = products.Select(product => new ListingIdentity()
             {
                 CatalogId = ParseCatalogId(catalogId),
                 LanguageId = language,
@@ -49,7 +49,7 @@ namespace Prinerio.Storefront.Connector.AX7CU1
                 Tag = string.Empty
             });
 
-            _publisher.StorePublishedIds(products2);
+            _publisher.StorePublishedIds(listingIdentities);
         }
 
         public void MarkListingsAsInProgress(params string[] serializedListings)
