@@ -56,7 +56,7 @@ namespace Prinerio.Storefront.Connector.AX7CU1.Staging
                 throw new InvalidDataException("StoreId has to be a long. For AX7 CU1 it should be the online channel record id");
             }
 
-            var publisher = new global::Microsoft.Dynamics.Retail.Ecommerce.Sdk.Core.Publishing.Publisher(_publishingConfiguration, storeId);
+            var publisher = new Publisher(_publishingConfiguration, storeId);
 
             var catalogPublisher = new CatalogStagingPublisher(_stagingRepository, _serializer, _languageInformation.Languages, storeId, context.Group, context.NextSet);
 

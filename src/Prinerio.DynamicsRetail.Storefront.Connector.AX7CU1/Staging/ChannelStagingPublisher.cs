@@ -97,15 +97,13 @@ namespace Prinerio.Storefront.Connector.AX7CU1.Staging
 
             var properties = _channelManager.GetChannelCategoryAttributes(QueryResultSettings.AllRecords, category.RecordId);
 
-            var categoryNodeDto = new CategoryNodeDto
+            return new CategoryNodeDto
             {
                 Name = localizedName ?? category.Name,
                 ParentCategory = ParseParentCategory(category.ParentCategory),
                 RecordId = category.RecordId.ToString(),
                 Properties = properties.Results.Select(CreatePropertyDto).ToArray()
             };
-
-            return categoryNodeDto;
         }
 
         private string ParseParentCategory(long parentCategory)
@@ -120,13 +118,11 @@ namespace Prinerio.Storefront.Connector.AX7CU1.Staging
 
         private StoreDto CreateOnlineChannelDto(OnlineChannel onlineChannel)
         {
-            var storeDto = new StoreDto
+            return new StoreDto
             {
                 Name = onlineChannel.OnlineChannelName,
                 RecordId = onlineChannel.RecordId.ToString()
             };
-
-            return storeDto;
         }
 
         private void StageMedia(long recordId, IEnumerable<MediaLocation> locations, StagingType stagingType)
@@ -144,20 +140,17 @@ namespace Prinerio.Storefront.Connector.AX7CU1.Staging
 
         private static MediaDto CreateMediaDto(MediaLocation media)
         {
-            var item = new MediaDto { AltText = media.AltText, Url = Uri.UnescapeDataString(media.Uri) };
-            return item;
+            return new MediaDto { AltText = media.AltText, Url = Uri.UnescapeDataString(media.Uri) };
         }
 
         private static PropertyDto CreatePropertyDto(AttributeCategory property)
         {
-            var dto = new PropertyDto
+            return new PropertyDto
             {
                 KeyName = property.KeyName,
                 Value = ParsePropertyValue(property.CategoryAttributeValue),
                 PropertyType = ParsePropertyType(property)
             };
-
-            return dto;
         }
 
         private static object ParsePropertyValue(AttributeValueBase value)

@@ -65,7 +65,7 @@ namespace Prinerio.Storefront.Connector.AX7CU1.Staging
                 throw new InvalidDataException("StoreId has to be a long. For AX7 CU1 it should be the online channel record id");
             }
 
-            var publisher = new global::Microsoft.Dynamics.Retail.Ecommerce.Sdk.Core.Publishing.Publisher(_publishingConfiguration, storeId);
+            var publisher = new Publisher(_publishingConfiguration, storeId);
 
             var channelPublisher = new ChannelStagingPublisher(_stagingRepository, _serializer, _languageInformation.Languages, _factory, storeId, context.Group, context.NextSet);
 
